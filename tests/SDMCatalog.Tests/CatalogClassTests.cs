@@ -305,6 +305,8 @@ namespace IXVEVO.Libraries.SDMCatalog.Tests
             Assert.Equal("Notebooks", catalogClass.GetProductLineFromProductFamily("EliteBook", false));
 
             CatalogClass splitCatalogClass = LoadSplitCatalog();
+            Assert.Equal("840 G8", splitCatalogClass.GetShortNameFromModelId("5001"));
+            Assert.Equal("", splitCatalogClass.GetShortNameFromModelId("5003"));
             Assert.Equal("5002", splitCatalogClass.GetProductModelFromSystemID("880D", "HP EliteBook 850 G8 Notebook PC", true));
         }
 

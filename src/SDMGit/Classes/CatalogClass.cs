@@ -938,7 +938,7 @@ namespace IXVEVO.Libraries.SDMCatalog
             {
                 if (m_bIsSplitCatalog == true)
                 {
-                    int iModelId = Convert.ToInt32(strModelId);
+                    int iModelId = m_mdcModelDetailsCollection.GetIndexFromModelId(strModelId);
                     if (iModelId >= 0)
                     {
                         strShortName = m_mdcModelDetailsCollection.GetShortNameFromModelId(iModelId);
