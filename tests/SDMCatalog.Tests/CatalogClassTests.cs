@@ -119,6 +119,7 @@ namespace IXVEVO.Libraries.SDMCatalog.Tests
 
             catalogClass.OverrideCatalogFilename(s_strLegacyFilename);
             Assert.True(catalogClass.ReadCatalogFromFile());
+            Assert.Equal("BIOS Configuration Utility", catalogClass.GetSoftPaqNameFromId("sp80003"));
             catalogClass.Reload_ProductCatalogXML();
             Assert.True(catalogClass.IsLegacyCatalog);
             Assert.Equal("2.1.0.5", catalogClass.CatalogVersion);
@@ -226,7 +227,6 @@ namespace IXVEVO.Libraries.SDMCatalog.Tests
         public void ReplacesFtpWithHttpsWhenAsked()
         {
             CatalogClass catalogClass = LoadLegacyCatalog();
-            catalogClass.ReplaceFtpWithHttp = false;
             catalogClass.ReplaceFtpWithHttps = true;
             string strName, strUrl;
             long lSize;
@@ -301,6 +301,7 @@ namespace IXVEVO.Libraries.SDMCatalog.Tests
             Assert.Equal("0", catalogClass.GetProductModelFromSystemID("807C", "HP EliteBook 840 G3 Notebook PC", true));
             Assert.Equal("EliteBook 850 G3 Notebook PC", catalogClass.GetProductModelFromSystemID("8079", "HP EliteBook 850 G3", false));
             Assert.Equal("EliteBook 840 G3 Notebook PC", catalogClass.GetProductModelFromSystemID("8079", "HP Laptop", false));
+            Assert.Equal("0", catalogClass.GetProductModelFromSystemID("8079", "HP Laptop", true));
             Assert.Equal("EliteBook", catalogClass.GetProductFamilyFromProductModel("EliteBook 850 G3 Notebook PC", false));
             Assert.Equal("Notebooks", catalogClass.GetProductLineFromProductFamily("EliteBook", false));
 

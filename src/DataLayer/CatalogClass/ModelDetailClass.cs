@@ -323,7 +323,7 @@ namespace IXVEVO.Libraries.SDMCatalog
                 {
                     string strFilter = string.Format("Lang_Id = '{0:s}'{1:s}",
                                            EscapeFilterValue(strLang_Id),
-                                           bShowLatestSoftPaqs ? " AND S <> '1'" : "");
+                                           bShowLatestSoftPaqs ? " AND ISNULL(S, '0') <> '1'" : "");
 
                     drResult = m_dsModel.Tables["SP"].Select(strFilter,"Id ASC");
                 }

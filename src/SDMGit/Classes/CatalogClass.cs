@@ -615,6 +615,7 @@ namespace IXVEVO.Libraries.SDMCatalog
                         // Just return and allow a new dataset to be created
                     }
                 }
+                dvSoftPaq = null;       // the SoftPaq view was on the cleared table
             }
             catch (Exception ex)
             {
@@ -718,7 +719,7 @@ namespace IXVEVO.Libraries.SDMCatalog
                 if (iRowIndex >= 0)
                 {
                     strURL = dvSoftPaq[iRowIndex]["Url"].ToString();
-                    if (m_bReplaceFtpWithHttp == true)
+                    if ((m_bReplaceFtpWithHttp == true) && (m_bReplaceFtpWithHttps == false))
                     {
                         strURL = strURL.Replace(CatalogClass.constFtpString, CatalogClass.constHttpString);
                     }
@@ -752,7 +753,7 @@ namespace IXVEVO.Libraries.SDMCatalog
                 if ((iRowIndex >= 0) && (string.Compare(dvSoftPaq[iRowIndex]["CvaFileUrl"].ToString(), "none", StringComparison.OrdinalIgnoreCase) != 0))
                 {
                     strCvaFileURL = dvSoftPaq[iRowIndex]["CvaFileUrl"].ToString();
-                    if (m_bReplaceFtpWithHttp == true)
+                    if ((m_bReplaceFtpWithHttp == true) && (m_bReplaceFtpWithHttps == false))
                     {
                         strCvaFileURL = strCvaFileURL.Replace(CatalogClass.constFtpString, CatalogClass.constHttpString);
                     }
@@ -785,7 +786,7 @@ namespace IXVEVO.Libraries.SDMCatalog
                 if ((iRowIndex >= 0) && (string.Compare(dvSoftPaq[iRowIndex]["ReleaseNotesUrl"].ToString(), "none", StringComparison.OrdinalIgnoreCase) != 0))
                 {
                     strReleaseNotesURL = dvSoftPaq[iRowIndex]["ReleaseNotesUrl"].ToString();
-                    if (m_bReplaceFtpWithHttp == true)
+                    if ((m_bReplaceFtpWithHttp == true) && (m_bReplaceFtpWithHttps == false))
                     {
                         strReleaseNotesURL = strReleaseNotesURL.Replace(CatalogClass.constFtpString, CatalogClass.constHttpString);
                     }
@@ -887,7 +888,7 @@ namespace IXVEVO.Libraries.SDMCatalog
                     }
 
                     strUrl = dvSoftPaq[iRowIndex]["Url"].ToString();
-                    if (m_bReplaceFtpWithHttp == true)
+                    if ((m_bReplaceFtpWithHttp == true) && (m_bReplaceFtpWithHttps == false))
                     {
                         strUrl = strUrl.Replace(CatalogClass.constFtpString, CatalogClass.constHttpString);
                     }
@@ -1147,7 +1148,7 @@ namespace IXVEVO.Libraries.SDMCatalog
                             string strShortName = dataRow["ShortName"].ToString();
                             if (strModelId.Length == 0)     // Save first instance as a backup
                             {
-                                strModelId = dataRow[bReturnId ? "Id" : "Name"].ToString();
+                                strModelId = dataRow[bReturnId ? ((m_bIsSplitCatalog == true) ? "Id" : "ProductModel_Id") : "Name"].ToString();
                             }
                             if (string.IsNullOrEmpty(strShortName) == false)
                             {
@@ -1808,7 +1809,7 @@ namespace IXVEVO.Libraries.SDMCatalog
                     }
                     else
                     {
-                        string strSelectTerms = string.Format("Lang_Id = '{0:s}'{1:s}", strLang_Id, bShowLatestSoftPaqs ? " AND S <> '1'" : "");
+                        string strSelectTerms = string.Format("Lang_Id = '{0:s}'{1:s}", strLang_Id, bShowLatestSoftPaqs ? " AND ISNULL(S, '0') <> '1'" : "");
                         drcReturnedRows = m_dsProducts.Tables["SP"].Select(strSelectTerms, "Id ASC");
                     }
                 }
