@@ -157,7 +157,7 @@ namespace IXVEVO.Libraries.SDMCatalog
             {
                 if (m_bCatalogLoaded == true)
                 {
-                    string strCatalogVersion = m_dsProducts.Tables[CatalogClass.constCatalogDirectory].Rows[0]["CatalogVersion"].ToString().Trim();
+                    string strCatalogVersion = m_dsProducts.Tables["ProductCatalog"].Rows[0]["CatalogVersion"].ToString().Trim();
                     if (string.IsNullOrEmpty(m_strCatalogVersion) || m_strCatalogVersion == "0.0.0.0")
                     {
                         m_strCatalogVersion = strCatalogVersion;
@@ -178,7 +178,7 @@ namespace IXVEVO.Libraries.SDMCatalog
             {
                 if (m_bCatalogLoaded == true)
                 {
-                    string strSchemaVersion = m_dsProducts.Tables[CatalogClass.constCatalogDirectory].Rows[0]["SchemaVersion"].ToString().Trim();
+                    string strSchemaVersion = m_dsProducts.Tables["ProductCatalog"].Rows[0]["SchemaVersion"].ToString().Trim();
                     if (string.IsNullOrEmpty(m_strSchemaVersion) || m_strSchemaVersion == "0.0.0.0")
                     {
                         m_strSchemaVersion = strSchemaVersion;
@@ -197,7 +197,7 @@ namespace IXVEVO.Libraries.SDMCatalog
         {
             get
             {
-                DateTime dtDateReleased = Convert.ToDateTime(m_dsProducts.Tables[CatalogClass.constCatalogDirectory].Rows[0]["DateReleased"]);
+                DateTime dtDateReleased = Convert.ToDateTime(m_dsProducts.Tables["ProductCatalog"].Rows[0]["DateReleased"]);
                 return dtDateReleased;
             }
         }
