@@ -939,10 +939,10 @@ namespace IXVEVO.Libraries.SDMCatalog
             {
                 if (m_bIsSplitCatalog == true)
                 {
-                    int iModelId = m_mdcModelDetailsCollection.GetIndexFromModelId(strModelId);
-                    if (iModelId >= 0)
+                    int iCollectionIndex = m_mdcModelDetailsCollection.GetIndexFromModelId(strModelId);
+                    if (iCollectionIndex >= 0)
                     {
-                        strShortName = m_mdcModelDetailsCollection.GetShortNameFromModelId(iModelId);
+                        strShortName = m_mdcModelDetailsCollection.GetShortNameFromModelId(iCollectionIndex);
                     }
                 }
                 else
@@ -1101,10 +1101,9 @@ namespace IXVEVO.Libraries.SDMCatalog
                     // Insert caps-softpaq in between softpaq and sp#####.exe
                     if (strFilename.IndexOf("/caps-softpaq/") < 0)
                     {
-                        string strType1 = strFilename;
-                        string strType2 = strType1.Substring(0, strType1.IndexOf("/softpaq/"));
-                        string strType3 = strType1.Substring(strType1.IndexOf("/softpaq/"));
-                        strNewFilename = strType2 + "/caps-softpaq" + strType3;
+                        string strBeforeSoftPaq = strFilename.Substring(0, strFilename.IndexOf("/softpaq/"));
+                        string strFromSoftPaq = strFilename.Substring(strFilename.IndexOf("/softpaq/"));
+                        strNewFilename = strBeforeSoftPaq + "/caps-softpaq" + strFromSoftPaq;
                         m_logClass.LogStatus(string.Format("FAILSAFE SoftPaq URL: [{0:s}]", strNewFilename));
                     }
                     else
@@ -1507,12 +1506,12 @@ namespace IXVEVO.Libraries.SDMCatalog
             string strLanguageName = "";
             try
             {
-                DataView dvOS = new DataView(m_dsProducts.Tables["Language"], "", "Id", DataViewRowState.CurrentRows);
-                int iRowIndex = dvOS.Find(strLang_Id);
+                DataView dvLanguage = new DataView(m_dsProducts.Tables["Language"], "", "Id", DataViewRowState.CurrentRows);
+                int iRowIndex = dvLanguage.Find(strLang_Id);
                 if (iRowIndex >= 0)
                 {
                     // get the language name from the language id
-                    strLanguageName = dvOS[iRowIndex]["Name"].ToString().Trim();
+                    strLanguageName = dvLanguage[iRowIndex]["Name"].ToString().Trim();
                 }
             }
             catch (Exception ex)
