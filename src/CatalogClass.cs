@@ -197,8 +197,7 @@ namespace IXVEVO.Libraries.SDMCatalog
         {
             get
             {
-                DateTime dtDateReleased = Convert.ToDateTime(m_dsProducts.Tables["ProductCatalog"].Rows[0]["DateReleased"]);
-                return dtDateReleased;
+                return Convert.ToDateTime(m_dsProducts.Tables["ProductCatalog"].Rows[0]["DateReleased"]);
             }
         }
 
@@ -254,7 +253,7 @@ namespace IXVEVO.Libraries.SDMCatalog
         {
             get
             {
-                return (m_bIsSplitCatalog == false) ? true : false;
+                return m_bIsSplitCatalog == false;
             }
         }
 

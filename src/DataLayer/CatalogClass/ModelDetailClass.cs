@@ -1,6 +1,5 @@
 using System;
 using System.IO;
-using System.Security.Cryptography;
 using System.Data;
 using IXVEVO.Libraries.TextLog;
 
@@ -9,7 +8,7 @@ namespace IXVEVO.Libraries.SDMCatalog
     public class ModelDetailClass
     {
         DataSet m_dsModel = null;
-        IXVEVO.Libraries.TextLog.LogClass m_logClass = null;
+        LogClass m_logClass = null;
         private bool m_bCatalogLoaded = false;
         private string m_strCatalogVersion = "";
         private string m_strSchemaVersion = "";

@@ -1,6 +1,5 @@
 using System;
 using System.IO;
-using System.Security.Cryptography;
 using System.Collections.Generic;
 using System.Data;
 using IXVEVO.Libraries.TextLog;
@@ -9,7 +8,7 @@ namespace IXVEVO.Libraries.SDMCatalog
 {
     public class ModelDetailsCollection
     {
-        IXVEVO.Libraries.TextLog.LogClass m_logClass = null;
+        LogClass m_logClass = null;
         private List<ModelDetailClass> m_listModels = new List<ModelDetailClass>();
         private DataTable m_dtModelLink = new DataTable();
         
